@@ -1,6 +1,6 @@
 // Stand-in for the host's COM add-on engine AddonManagerLib (in the host, an interop assembly).
 // It reads the installed mobile add-ons from MobileAddons.txt in the application's base folder,
-// one add-on a line: Format|Description|Enabled|EstimatedBytes|UIAssembly.
+// one add-on a line: Format|Description|Enabled|EstimatedBytes|UIAssembly. Lines starting with # are comments.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -41,7 +41,10 @@ namespace AddonManagerLib
             {
                 foreach (string sLine in File.ReadAllLines(sList))
                 {
-                    m_Addons.Add(sLine.Split('|'));
+                    if (!sLine.StartsWith("#"))
+                    {
+                        m_Addons.Add(sLine.Split('|'));
+                    }
                 }
             }
         }
