@@ -107,7 +107,7 @@ namespace ExportMobileTabDll
 
                 float fEstTalmedorSize = 0.0f;
 
-                m_ExportMobileTab.GetAddonTitleAt((uint)index, out sFormat);
+                m_ExportMobileTab.GetAddonTitleAt(index, out sFormat);
 
                 // Bits 32, 64 and 128 hide 3GP, MP4 and WMV. The mask only matters if
                 // SetBlockFeatureList ran before the first timer tick. A skipped format gets no
@@ -128,17 +128,17 @@ namespace ExportMobileTabDll
                     }
                 }
 
-                m_ExportMobileTab.GetAddonDescriptAt((uint)index, out sDescrp);
-                m_ExportMobileTab.IsAddonEnabled((uint)index, out bAddonEnabled);
+                m_ExportMobileTab.GetAddonDescriptAt(index, out sDescrp);
+                m_ExportMobileTab.IsAddonEnabled(index, out bAddonEnabled);
                 // Counts disabled add-ons, skipped ones excluded. The count becomes the initial
                 // list selection.
                 if (bAddonEnabled == false)
                 {
                     nDefaultTabOption++;
                 }
-                m_ExportMobileTab.GetTalmedorEstSize((uint)index, out fEstTalmedorSize);
+                m_ExportMobileTab.GetTalmedorEstSize(index, out fEstTalmedorSize);
                
-                m_ExportMobileTab.GetAddonUIPathAt((uint)index, out sUIPath);
+                m_ExportMobileTab.GetAddonUIPathAt(index, out sUIPath);
 
                 Assembly assembly;
 
@@ -187,12 +187,12 @@ namespace ExportMobileTabDll
                         numInfo.NumberDecimalDigits = 2;
                         string sTalmedorSize = fTalmedorSize.ToString("f", numInfo);
 
-                        m_ExportMobileTabList.Add(new ExportMobileTab(sFormat, sDescrp, sTalmedorSize, bAddonEnabled, (UserControl)UIObj));
+                        m_ExportMobileTabList.Add(new ExportMobileTab(sFormat, sDescrp, sTalmedorSize, bAddonEnabled, UIObj));
 
                         // m_OptionsList, m_ExportMobileTabList and m_arAddonsIndex grow together
                         // here, so position i in each is the same add-on. UpdateEstSize and the
                         // save queries index by list position, so all three must stay in step.
-                        m_arAddonsIndex.Add((uint)index);
+                        m_arAddonsIndex.Add(index);
                         break;
                     }
                 }
@@ -439,7 +439,7 @@ namespace ExportMobileTabDll
             // string.Format uses the current culture, so the separator may be a comma.
             if (nMediaCapacity >= 1024 * 1024 * 1024) //GB
             {  
-                double fVal = (double)(nMediaCapacity / ((double)1024 * 1024 * 1024));
+                double fVal = nMediaCapacity / ((double)1024 * 1024 * 1024);
                 string sOut = string.Format("{0:0.0}", fVal);
                 sOut = sOut + ExportMobileTabDll.Properties.Resources.ExportMobileTabDllTotalTextGB;
                 return sOut;
