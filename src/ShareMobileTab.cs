@@ -144,10 +144,9 @@ namespace ExportMobileTabDll
 
                 assembly = Assembly.LoadFrom(sUIPath);
                 Type[] exportTypes = assembly.GetExportedTypes();
-                // i stays 0, so GetLength(0) is just the number of exported types. Only the first
-                // type exposing IsMobileAddon is used. If no type matches, the add-on adds
-                // nothing.
-                for (int i = 0, k = 0; k < exportTypes.GetLength(i); k++)
+                // Only the first type exposing IsMobileAddon is used. If no type matches, the
+                // add-on adds nothing.
+                for (int k = 0; k < exportTypes.Length; k++)
                 {
                     MethodInfo method = exportTypes[k].GetMethod("IsMobileAddon");
                     if (method != null)
@@ -426,7 +425,7 @@ namespace ExportMobileTabDll
 
             // GetDiskFreeSpaceEx is given only the drive root. The bytes available to the caller
             // can be less than the disk's total free bytes, for example under quotas.
-            int ret = GetDiskFreeSpaceEx( sPath, out nFreeBytesAvailable, out nTotalNumberOfBytes, out nTotalNumberOfFreeBytes );
+            GetDiskFreeSpaceEx( sPath, out nFreeBytesAvailable, out nTotalNumberOfBytes, out nTotalNumberOfFreeBytes );
 
             this.tbkAvailableSpace.Text = ExportMobileTabDll.Properties.Resources.ExportMobileTabDllTotalSpaceText
               + GetSpaceAmtStr(nFreeBytesAvailable);
