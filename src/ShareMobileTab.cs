@@ -155,20 +155,20 @@ namespace ExportMobileTabDll
 
                         // The culture is passed before SetOldApp and before the control is listed,
                         // so the add-on's strings are set when it is first shown.
-                        MethodInfo sResCult = exportTypes[k].GetMethod("SetResourcesCulture");
-                        if (sResCult != null)
+                        MethodInfo setResourcesCultureMethod = exportTypes[k].GetMethod("SetResourcesCulture");
+                        if (setResourcesCultureMethod != null)
                         {
-                            object[] values1 = new object[] { ExportMobileTabDll.Properties.Resources.Culture };
-                            sResCult.Invoke(obj, values1);
+                            object[] cultureValues = new object[] { ExportMobileTabDll.Properties.Resources.Culture };
+                            setResourcesCultureMethod.Invoke(obj, cultureValues);
                         }
 
-                        MethodInfo method1 = exportTypes[k].GetMethod("SetOldApp");
-                        if (method1 != null)
+                        MethodInfo setOldAppMethod = exportTypes[k].GetMethod("SetOldApp");
+                        if (setOldAppMethod != null)
                         {
                             // _bOldApp stays true unless SetLongestTalmedorInfo was called before
                             // this pass.
                             object[] values = new object[] { _bOldApp };
-                            method1.Invoke(obj, values);
+                            setOldAppMethod.Invoke(obj, values);
                         }
 
                         m_OptionsList.Add(obj);
@@ -312,18 +312,18 @@ namespace ExportMobileTabDll
 
                     // The total duration is pushed before asking for the estimate, so the estimate
                     // uses the current duration.
-                    System.Reflection.MethodInfo m_setTotalTalmedorDurMethod = addonType.GetMethod("SetTotalTalmedorDuration");
-                    if (m_setTotalTalmedorDurMethod != null)
+                    System.Reflection.MethodInfo setTotalTalmedorDurMethod = addonType.GetMethod("SetTotalTalmedorDuration");
+                    if (setTotalTalmedorDurMethod != null)
                     {
                         object[] param = new object[] { m_fTotalTalmedorDur };
-                        m_setTotalTalmedorDurMethod.Invoke(objAddon, param);
+                        setTotalTalmedorDurMethod.Invoke(objAddon, param);
                     }
                     //Update the estimate talmedor size
-                    System.Reflection.MethodInfo m_getEstimateTalmedorSizeMethod = addonType.GetMethod("GetEstimateTalmedorSize");
-                    if (m_getEstimateTalmedorSizeMethod != null)
+                    System.Reflection.MethodInfo getEstimateTalmedorSizeMethod = addonType.GetMethod("GetEstimateTalmedorSize");
+                    if (getEstimateTalmedorSizeMethod != null)
                     {
-                        object obj1 = m_getEstimateTalmedorSizeMethod.Invoke(objAddon, null);
-                        double fSize = Convert.ToDouble(obj1);
+                        object objEstSize = getEstimateTalmedorSizeMethod.Invoke(objAddon, null);
+                        double fSize = Convert.ToDouble(objEstSize);
 
                         fSize = fSize / (1024.0 * 1024.0);
                         NumberFormatInfo numInfo = new NumberFormatInfo();
@@ -349,12 +349,12 @@ namespace ExportMobileTabDll
                     object objAddon = m_OptionsList[i];
                     Type addonType = objAddon.GetType();
 
-                    System.Reflection.MethodInfo m_SetTalmedorAspectInfoMethod = addonType.GetMethod("SetTalmedorAspectInfo");
-                    if (m_SetTalmedorAspectInfoMethod != null)
+                    System.Reflection.MethodInfo setTalmedorAspectInfoMethod = addonType.GetMethod("SetTalmedorAspectInfo");
+                    if (setTalmedorAspectInfoMethod != null)
                     {
                         object[] param = new object[1];
                         param[0] = m_nAspectRatioType;
-                        m_SetTalmedorAspectInfoMethod.Invoke(objAddon, param);
+                        setTalmedorAspectInfoMethod.Invoke(objAddon, param);
                     }
 
                 }
